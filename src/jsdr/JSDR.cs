@@ -9,17 +9,13 @@ using System.Text.RegularExpressions;
 using Beldevo.Year_2021_Rep.DataAccess;
 using Beldevo.Year_2021_Rep.DataAccess.JTable;
 using Beldevo.Year_2021_Rep.Configuration.ConfigMgr;
-using Beldevo.Year_2021_Rep.Configuration.Settings;
 using Beldevo.Year_2021_Rep.JTableLibUnity.Model;
 using Beldevo.Year_2021_Rep.DataAccess.SqlHelper;
-using Beldevo.Year_2021_Rep.DataAccess.Upload;
 using System.IO;
 using log4net;
 using GemBox.Spreadsheet;
 using GrapeCity.Windows.SpreadSheet.Data;
 using Beldevo.Year_2021_Rep.Model;
-using Beldevo.Year_2021_Rep.DataAccess.Statistics;
-using Beldevo.Year_2021_Rep.Configuration.Const;
 
 namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
 {
