@@ -1,6 +1,7 @@
 namespace Beldevo.Year_2021_Rep.JTableLib
 {
 	using Beldevo.Year_2021_Rep.DataAccess;
+	using Beldevo.Year_2021_Rep.DataAccess.JTable;
 	using Beldevo.Year_2021_Rep.JTableLib.Common;
 	using Beldevo.Year_2021_Rep.JTableLibCollection.Enum;
 	using Beldevo.Year_2021_Rep.JTableLibUnity;
@@ -8,7 +9,6 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 	using Beldevo.Year_2021_Rep.JTableLibUnity.Model;
 	using Beldevo.Year_2021_Rep.Model;
 	using Beldevo.Year_2021_Rep.Unity;
-	using FormulaService;
 	using GemBox.Spreadsheet;
 	using System;
 	using System.Collections.Generic;
@@ -20,6 +20,100 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 
 	public partial class JTableView : UserControl
 	{
+		private readonly JTableViewModel viewModel;
+
+		private readonly ReporterConnection connection = new ReporterConnection();
+
+		public JTableDataComparer JTableDataComparer { get; } = new JTableDataComparer();
+
+		/// <summary>
+		/// Shows the current unit's stored data: a JTable for each table of the reporter settings,
+		/// or for a split table a JTableSpliter with a JTable for each stored fund source.
+		/// </summary>
+		public JTableView()
+		{
+			this.InitializeComponent();
+			this.viewModel = new JTableViewModel(this.JTablePanel);
+			var unit = JTableContext.Instance.Setting;
+			var tables = JTableContext.Instance.ReporterSetting.Tables;
+			DataSet data = DALResolver.Instance.Resolve<IDALJTable>().SelectUnitData(unit.DWDM, tables.Select(iterator => iterator.DataTableName).Distinct());
+			foreach (var table in tables)
+			{
+				var setting = NewSetting(unit, table.Sign, table.DataTableName);
+				DataTable rows = data.Tables[table.DataTableName];
+				UIElement control;
+				if (table.IsGJCF)
+				{
+					setting.zxxcfxxlb = (short)unit.XXLBDM;
+					setting.gjcf = 1;
+					var jtables = new List<JTable>();
+					foreach (DataRow row in rows.Rows)
+					{
+						var source = NewSetting(unit, table.Sign, table.DataTableName);
+						source.zxxcfxxlb = row.Get<short>("zxxcfxxlb");
+						source.gjcf = row.Get<short>("gjcf");
+						source.Reserved = row.Get<int>("reserved");
+						source.SourceDQDM = row.Get<string>("sourcedqdm");
+						source.SourceLSGXDM = row.Get<short>("sourcelsgxdm");
+						var sourceRows = rows.Clone();
+						sourceRows.ImportRow(row);
+						jtables.Add(NewJTable(source, sourceRows));
+					}
+					// With no fund source stored yet, one empty table is shown to fill in.
+					if (jtables.Count == 0)
+					{
+						jtables.Add(NewJTable(setting, rows));
+					}
+					control = new JTableSpliter(setting, jtables);
+				}
+				else
+				{
+					control = NewJTable(setting, rows);
+				}
+				this.viewModel.Items.Add(setting);
+				this.viewModel.JTables().Add(control);
+			}
+			this.viewModel.SelectedSettingItem = this.viewModel.Items.FirstOrDefault();
+			this.ReLoadDataComparer();
+		}
+
+		private static JTableSetting NewSetting(JTableSetting unit, string sign, string dataTableName)
+		{
+			return new JTableSetting
+			{
+				Sign = sign,
+				Name = sign,
+				DataTableName = dataTableName,
+				DWDM = unit.DWDM,
+				DWMC = unit.DWMC,
+				DQDM = unit.DQDM,
+				DQMC = unit.DQMC,
+				LSGXDM = unit.LSGXDM,
+				XXLBDM = unit.XXLBDM,
+				CXFLDM = unit.CXFLDM,
+				JGS = unit.JGS,
+				LSGX = unit.LSGX,
+				XXLB = unit.XXLB,
+				BZSM = unit.BZSM,
+				ReadOnly = unit.ReadOnly
+			};
+		}
+
+		private static JTable NewJTable(JTableSetting setting, DataTable rows)
+		{
+			var jtable = new JTable();
+			jtable.Init(setting);
+			if (rows.Rows.Count > 0)
+			{
+				jtable.ShowData(rows);
+			}
+			else
+			{
+				jtable.ShowData();
+			}
+			return jtable;
+		}
+
 		public void ShowDataChangeInfo(jblrdbvalidtip jblrdbvalidtip)
 		{
 			// With no notice, the current selection is left unchanged.
