@@ -1523,7 +1523,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             else
             {
                 // Entering an untracked cell sends null to both listeners, so they can clear the
-                // cell and reporter details they show.
+                // cell details they show; the context passes no null reporter info on to tables.
                 if (this.CellEnterEvent != null)
                 {
                     this.CellEnterEvent(this, null);
