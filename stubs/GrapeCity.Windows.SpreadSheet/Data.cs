@@ -97,11 +97,6 @@ namespace GrapeCity.Windows.SpreadSheet.Data
 
     public class DataValidator
     {
-        public ComparisonOperator Operator { get; private set; }
-        public object Value1 { get; private set; }
-        public object Value2 { get; private set; }
-        public bool IsIntegerNumber { get; private set; }
-
         public string ErrorMessage { get; set; }
         public ErrorStyle ErrorStyle { get; set; }
         public string ErrorTitle { get; set; }
@@ -112,7 +107,8 @@ namespace GrapeCity.Windows.SpreadSheet.Data
 
         public static DataValidator CreateNumberValidator(ComparisonOperator typeOperator, object v1, object v2, bool isIntegerNumber)
         {
-            return new DataValidator { Operator = typeOperator, Value1 = v1, Value2 = v2, IsIntegerNumber = isIntegerNumber };
+            // Nothing here validates input, so the rule itself is not kept.
+            return new DataValidator();
         }
     }
 
