@@ -42,7 +42,8 @@ namespace Beldevo.Year_2021_Rep.JTableLibUnity
         //当前单位的设置
         public JTableSetting Setting { get; set; }
 
-        public JTableDataState DataState { get; } = new JTableDataState();
+        //当前单位的填报人信息与非同级拆分方式，从 ReporterSetting.xml 读入
+        public JTableDataState DataState => ReporterSetting.DataState;
 
         public Dictionary<string, GenericKV<ModelJTableMapping, DataTable, byte[]>> TempFile { get; } = new Dictionary<string, GenericKV<ModelJTableMapping, DataTable, byte[]>>();
 
@@ -55,13 +56,18 @@ namespace Beldevo.Year_2021_Rep.JTableLibUnity
         }
 
         /// <summary>
-        /// Hands new reporter info to every table that subscribed. A null (no info) is not passed
-        /// on, since the tables write the info into their cells.
+        /// Records new reporter info in DataState and hands it to every table that subscribed. A
+        /// null (no info) is neither recorded nor passed on, since the tables write the info into
+        /// their cells.
         /// </summary>
         public void RaiseReporterInfoWillChange(object sender, ReporterInfoChangeEventArgs e)
         {
             if (e != null)
             {
+                DataState.TBR = e.tbr;
+                DataState.FZR = e.fzr;
+                DataState.TEL = e.lxfs;
+                DataState.UpdateTime = e.tbrq;
                 OnReporterInfoChangedHandler?.Invoke(sender, e);
             }
         }
@@ -95,6 +101,8 @@ namespace Beldevo.Year_2021_Rep.JTableLibUnity
         [XmlAttribute] public Reporters Reporter { get; set; }
 
         public JTableSetting Setting { get; set; }
+
+        public JTableDataState DataState { get; set; }
 
         [XmlArrayItem("Table")]
         public List<ReporterTable> Tables { get; set; }

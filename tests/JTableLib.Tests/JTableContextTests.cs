@@ -23,6 +23,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Tests
         {
             var context = JTableContext.Instance;
 
+            Assert.Equal(1, context.DataState.ZXXCFMode);
+
             Assert.Equal(new[] { "j1_2", "j1_2f" }, context.ReporterSetting.Tables.Select(item => item.Sign));
             foreach (var table in context.ReporterSetting.Tables)
             {
@@ -34,22 +36,29 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Tests
                 {
                     Assert.True(temp.Key2.Columns.Contains(item.DataColumnName), table.Sign + "." + item.DataColumnName);
                 }
+                // JTable shows a fen column divided by Rate and stores it multiplied back.
+                foreach (var item in temp.Key1.Items.Where(item => FenColumnConfigHelper.IsFenColumn(item.DataColumnName, temp.Key1.Sign)))
+                {
+                    Assert.Equal(100, item.Rate);
+                }
                 Assert.NotEmpty(temp.Key3);
             }
         }
 
         [Fact]
-        public void RaiseReporterInfoWillChange_ReachesSubscribersWithInfoOnly()
+        public void RaiseReporterInfoWillChange_RecordsInfoAndReachesSubscribersWithInfoOnly()
         {
             int received = 0;
             EventHandler<ReporterInfoChangeEventArgs> handler = (sender, e) => received++;
             JTableContext.Instance.OnReporterInfoChangedHandler += handler;
 
-            JTableContext.Instance.RaiseReporterInfoWillChange(this, new ReporterInfoChangeEventArgs { tbr = "张三" });
+            JTableContext.Instance.RaiseReporterInfoWillChange(this, new ReporterInfoChangeEventArgs { tbr = "张三", fzr = "李四", lxfs = "123", tbrq = new DateTime(2022, 1, 5) });
             JTableContext.Instance.RaiseReporterInfoWillChange(this, null);
             JTableContext.Instance.OnReporterInfoChangedHandler -= handler;
 
             Assert.Equal(1, received);
+            var state = JTableContext.Instance.DataState;
+            Assert.Equal(new object[] { "张三", "李四", "123", new DateTime(2022, 1, 5) }, new object[] { state.TBR, state.FZR, state.TEL, state.UpdateTime });
         }
 
         [Fact]
