@@ -326,9 +326,9 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         }
 
         /// <summary>
-        /// This overload does not set Setting and does not lock unit-specific cells. PreInit
-        /// therefore attaches no edit handlers while Setting is null, and ReanderFormat
-        /// dereferences Setting.
+        /// This overload does not set Setting and does not lock unit-specific cells. With no
+        /// Setting the table has no unit and nobody edits it: PreInit attaches no edit handlers,
+        /// ReanderFormat keeps every cell locked and the template's header texts.
         /// </summary>
         public void Init(ModelJTableMapping mapping)
         {
@@ -512,9 +512,9 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                                                 cell3.Column.Index
                                     }, modelJTableMappingItem.DataColumnName);
                                     // The sheet is protected, so only cells unlocked here can be
-                                    // edited. Formula cells and every cell of a read-only table
-                                    // stay locked.
-                                    if (!this.Setting.ReadOnly && string.IsNullOrEmpty(cell3.Formula))
+                                    // edited. Formula cells, every cell of a read-only table and
+                                    // every cell of a table with no Setting stay locked.
+                                    if (this.Setting != null && !this.Setting.ReadOnly && string.IsNullOrEmpty(cell3.Formula))
                                     {
                                         cell3.Locked = false;
                                     }
@@ -526,7 +526,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             }
             // In read-only mode formulas are removed so that cells keep the loaded values instead
             // of recalculating.
-            if (this.Setting.ReadOnly)
+            if (this.Setting != null && this.Setting.ReadOnly)
             {
                 foreach (ModelMappingCell<Cell> current in this.DataColumnNameToCellDic.Values)
                 {
@@ -1655,7 +1655,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         {
             bool result = true;
             string dataColumnName = item.DataColumnName;
-            if (dataColumnName != null)
+            // A table with no Setting has no unit, so the header cells keep the template's text.
+            if (dataColumnName != null && this.Setting != null)
             {
                 if (dataColumnName == "dwmc")
                 {
