@@ -244,8 +244,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                     {
                         break;
                     }
-                    // The column search does not set isFound, so every "栏次" cell is scanned and
-                    // the last match in the last such row wins.
+                    // As with the rows, the first "栏次" header that holds the label wins; later
+                    // headers are scanned only while it is not found.
                     if (sheet.Rows[i].Cells[j].Value != null && sheet.Rows[i].Cells[j].Value.ToString().Replace(" ", "") == findStr)
                     {
                         for (int k = j + 1; k < sheet.Columns.Count; k++)
@@ -253,6 +253,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                             if (sheet.Rows[i].Cells[k].Value != null && sheet.Rows[i].Cells[k].Value.ToString().Trim() == colName)
                             {
                                 iStartCol = k;
+                                isFound = true;
                                 break;
                             }
                         }

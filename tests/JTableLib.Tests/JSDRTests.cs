@@ -64,6 +64,19 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Tests
         }
 
         [Fact]
+        public void Constructor_TakesTheColumnFromTheFirstHeaderBlockWithTheLabel()
+        {
+            // A second 栏次 block below the data, with column label 1 one column further right.
+            var f01 = workbook.Worksheets[0].Rows[7].Cells;
+            f01[0].Value = "栏次";
+            f01[3].Value = "1";
+
+            new JSDR(formal, workbook);
+
+            Assert.Equal("sheetF01_3,2", ExcelFile.Load(formal).Worksheets[0].Rows[1].Cells[2].Value);
+        }
+
+        [Fact]
         public void BatchImport_StoresEachRulesValueInTheUnitsRow()
         {
             new JSDR(formal, workbook).BatchImport(workbook, new List<string> { "j1_1", "j1_2" }, School(21, 211));
