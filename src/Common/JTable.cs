@@ -227,16 +227,17 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         }
 
         /// <summary>
-        /// Restores every marked cell's saved background in the order marked, then forgets the
+        /// Restores every marked cell's saved background, the last marked first, so that a cell
+        /// marked twice gets back the background it had before its first mark; then forgets the
         /// marks.
         /// </summary>
         public void ClearMark()
         {
             if (this.MarkedCell.Count > 0)
             {
-                foreach (GenericKV<Cell, Brush> current in this.MarkedCell)
+                for (int i = this.MarkedCell.Count - 1; i >= 0; i--)
                 {
-                    current.Key1.Background = current.Key2;
+                    this.MarkedCell[i].Key1.Background = this.MarkedCell[i].Key2;
                 }
                 this.MarkedCell.Clear();
             }
@@ -1072,9 +1073,9 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 inputTitle = cell.DataValidator.InputTitle;
                 text = cell.DataValidator.InputMessage;
             }
-            // The new validator replaces any existing one. Entry errors stop input with a warning
-            // naming the limit Reserved2.
-            DataValidator dataValidator = DataValidator.CreateNumberValidator(ComparisonOperator.NotEqualsTo, 0, this.Setting.Reserved2, true);
+            // The new validator replaces any existing one and accepts integers from 0 to Reserved2.
+            // Entry errors stop input with a warning naming that limit.
+            DataValidator dataValidator = DataValidator.CreateNumberValidator(ComparisonOperator.Between, 0, this.Setting.Reserved2, true);
             dataValidator.ErrorMessage = string.Format("只能输入小于等于机构数{0}的整数", this.Setting.Reserved2);
             dataValidator.ErrorStyle = ErrorStyle.Stop;
             dataValidator.ErrorTitle = "警告";

@@ -22,7 +22,7 @@ namespace GrapeCity.Windows.SpreadSheet.Data
 
     public enum ComparisonOperator
     {
-        NotEqualsTo
+        Between
     }
 
     public enum ErrorStyle
