@@ -126,15 +126,15 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                 while (enumrator.MoveNext())
                 {
                     var row = enumrator.Current;
-                    if (row.Cells[2].Value != null)
+                    if (row.Cells[jsdrMappingRule.ColJsSrc].Value != null)
                     {
                         try
                         {
-                            string formula = row.Cells[2].Value.ToString();
+                            string formula = row.Cells[jsdrMappingRule.ColJsSrc].Value.ToString();
                             string formatedFormula = GetFormatedFormula(formula, nameToSheet);
                             // A formula whose operands all refer to sheets absent from jsExcel
                             // becomes null here.
-                            row.Cells[2].Value = formatedFormula;
+                            row.Cells[jsdrMappingRule.ColJsSrc].Value = formatedFormula;
                         }
                         catch (Exception)
                         {
@@ -371,10 +371,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                     else
                     {
                         var pos = GetDataStartPosition(sheetcode.TrimEnd('_'), nameToSheet, rowName, colName);
-                        int tmpRow = pos.Item1;
-                        transRowName = tmpRow.ToString();
-                        int tmpCol = pos.Item2;
-                        transColName = tmpCol.ToString();
+                        transRowName = pos.Item1.ToString();
+                        transColName = pos.Item2.ToString();
                     }
 
                     // Written as "<sign>sheet<code_><row>,<col>"; the rule parser reads this form
@@ -391,8 +389,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
         private List<string> GetOperators(string content)
         {
             List<string> operators = new List<string>();
-            string operatorContent = content;
-            foreach (char c in operatorContent)
+            foreach (char c in content)
             {
 
                 if (c == '-' || c == '+')
@@ -490,11 +487,10 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                         }
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // Any failure, including a missing sheet code, is reported only as
                         // "计算公式出错"; the original message is not passed on.
-                        string str = ex.Message;
                         //计算出错
                         throw new System.ArgumentException("计算公式出错");
                     }
@@ -566,9 +562,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.jsdr
                             KV.Add(new GenericKV<string, string, double>(jtableName, rule.jyjf_Column, batchVal));
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string str = ex.Message;
                         //计算出错
                         throw new System.ArgumentException("计算公式出错");
                     }
