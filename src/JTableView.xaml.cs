@@ -170,16 +170,16 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 			bool isvaild = jtable.ShowNextMarkCell();
 			if (!isvaild)
 			{
-				var jtableTag = this.viewModel.SelectedJTableBase;
-				if(jtableTag is JTableSpliter)
+				var jtableBase = this.viewModel.SelectedJTableBase;
+				if(jtableBase is JTableSpliter)
 				{
-					var items = (jtableTag as JTableSpliter).AchieveJTables();
+					var items = (jtableBase as JTableSpliter).AchieveJTables();
 					var index = items.IndexOf(this.viewModel.SelectedJTable);
 					// Within the current split table, only the sub-tables after the selected one
 					// are searched. The earlier ones are reached later by the wrap-around below.
 					for (int i=index+1;i<items.Count;i++)
 					{
-						var jt = items[i] as JTable;
+						var jt = items[i];
 						// The active cell is reset first so that ShowNextMarkCell starts from the
 						// top of a table that was not the current one.
 						jt.ResetActiveCell();
@@ -196,16 +196,15 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 					}
 				}
 				var setting = this.viewModel.SelectedJTableBase.Setting;
-				var index1 = this.viewModel.Items.IndexOf(setting);
-				UIElementCollection items1 = this.viewModel.JTables();
+				var selectedIndex = this.viewModel.Items.IndexOf(setting);
+				UIElementCollection controls = this.viewModel.JTables();
 				// The search goes forward through the tables after the current one, and it stops
 				// at the first table that shows a marked cell.
-				for (int i = index1 + 1; !isvaild && i < this.viewModel.Items.Count; i++)
+				for (int i = selectedIndex + 1; !isvaild && i < this.viewModel.Items.Count; i++)
 				{
-					var temp = this.viewModel.Items[i];
 					// This relies on JTables() holding the controls in the same order as
 					// viewModel.Items, because both are read with one index.
-					var item = items1[i];
+					var item = controls[i];
 					if (item is JTable)
 					{
 						(item as JTable).ResetActiveCell();
@@ -218,10 +217,10 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 					}
 					else if (item is JTableSpliter)
 					{
-						var items2 = (item as JTableSpliter).AchieveJTables();
-						for(int j=0;j<items2.Count;j++)
+						var subTables = (item as JTableSpliter).AchieveJTables();
+						for(int j=0;j<subTables.Count;j++)
 						{
-							var jt = items2[j] as JTable;
+							var jt = subTables[j];
 							jt.ResetActiveCell();
 							isvaild = jt.ShowNextMarkCell();
 							if (isvaild)
@@ -236,13 +235,12 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 						}
 					}
 				}
-				// This wraps around from the first table, and it includes index1, so the current
+				// This wraps around from the first table, and it includes selectedIndex, so the current
 				// table is searched again from its start after ResetActiveCell. If no table has a
 				// marked cell, the selection stays unchanged.
-				for (int i = 0; !isvaild&&i <= index1; i++)
+				for (int i = 0; !isvaild&&i <= selectedIndex; i++)
 				{
-					var temp = this.viewModel.Items[i];
-					var item = items1[i];
+					var item = controls[i];
 					if (item is JTable)
 					{
 						(item as JTable).ResetActiveCell();
@@ -255,10 +253,10 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 					}
 					else if (item is JTableSpliter)
 					{
-						var items2 = (item as JTableSpliter).AchieveJTables();
-						for (int j = 0; j < items2.Count; j++)
+						var subTables = (item as JTableSpliter).AchieveJTables();
+						for (int j = 0; j < subTables.Count; j++)
 						{
-							var jt = items2[j] as JTable;
+							var jt = subTables[j];
 							jt.ResetActiveCell();
 							isvaild = jt.ShowNextMarkCell();
 							if (isvaild)
@@ -481,8 +479,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib
 						var jtb = jtbs[i] as JTableSpliter;
 						// Each split table of these classes needs a sub-table whose department
 						// code, written as text, starts with "1", as the message below requires.
-						var value1 = jtb.Settings.Exists(it => it.SourceLSGXDM.ToString().StartsWith("1"));
-						if (!value1)
+						var hasCentralSource = jtb.Settings.Exists(it => it.SourceLSGXDM.ToString().StartsWith("1"));
+						if (!hasCentralSource)
 						{
 							MessageBox.Show("收入表填报了中央非同级一般公共预算科学技术经费数据，未填报资金来源部门为中央的非同级表，请修改!");
 							return false;
