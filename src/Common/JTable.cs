@@ -109,21 +109,21 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                         object value = enumerator.Current.Value.TResult.Value;
                         if (value != null && value != DBNull.Value)
                         {
-                            // TryParse leaves num at 0 when it fails. An unreadable cell is
+                            // TryParse leaves scaledValue at 0 when it fails. An unreadable cell is
                             // therefore logged and then still stored as 0 by the steps below.
-                            double num = 0;
-                            if (double.TryParse(value.ToString(), out num))
+                            double scaledValue = 0;
+                            if (double.TryParse(value.ToString(), out scaledValue))
                             {
                                 // Rate scales the displayed value up to the stored unit, which is
                                 // the inverse of the division in SetValue. For example, a cell
                                 // showing 1.23 with Rate 10000 is stored as 12300.
                                 if (enumerator.Current.Value.Item.Rate > 0)
                                 {
-                                    num *= (double)enumerator.Current.Value.Item.Rate;
+                                    scaledValue *= enumerator.Current.Value.Item.Rate;
                                 }
                                 else
                                 {
-                                    num = Convert.ToDouble(value);
+                                    scaledValue = Convert.ToDouble(value);
                                 }
                             }
                             else
@@ -132,13 +132,12 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                             }
                             // The scaled value is rounded to a whole number before storing. For
                             // example, 12300.4 becomes "12300" and 12300.5 becomes "12301".
-                            string text = num.ToString("F0").Trim();
+                            string text = scaledValue.ToString("F0").Trim();
                             // A negative result such as "-5" fails the digits-only pattern.
                             // Negatives are kept only for the two net-asset columns of j1_7 and
                             // j2_6. Anywhere else the cell is reset to "0" and the data field is
                             // left as it was.
-                            bool flag = !ValueLongRegex.IsMatch(text);
-                            if (flag)
+                            if (!ValueLongRegex.IsMatch(text))
                             {
                                 bool negativeAllowed = (this.tempData.TableName == "j1_7" || this.tempData.TableName == "j2_6")
                                     && (enumerator.Current.Value.Item.DataColumnName == "j_nc_jzchj" || enumerator.Current.Value.Item.DataColumnName == "j_hj_jzchj");
@@ -149,12 +148,12 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                                     continue;
                                 }
                             }
-                            long num2 = 0L;
+                            long storedValue = 0L;
                             // Values beyond the range of long fail this parse and are skipped
                             // without writing, so the field keeps its previous content.
-                            if (long.TryParse(text, out num2))
+                            if (long.TryParse(text, out storedValue))
                             {
-                                item.SetField(enumerator.Current.Value.Item.DataColumnName, num2);
+                                item.SetField(enumerator.Current.Value.Item.DataColumnName, storedValue);
                                 continue;
                             }
                             continue;
@@ -307,8 +306,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             this.Mapping = JTableContext.Instance.TempFile[setting.Sign].Key1;
             // Templates ending in .xls or .xlsx open as Excel files. Anything else is read as
             // spreadsheet XML from the cached template bytes.
-            bool flag = this.Mapping.TemplatePath.EndsWith(".xls") || this.Mapping.TemplatePath.EndsWith(".xlsx");
-            if (flag)
+            if (this.Mapping.TemplatePath.EndsWith(".xls") || this.Mapping.TemplatePath.EndsWith(".xlsx"))
             {
                 this.OpenExcel(JTableContext.Instance.JTableSSXMLPath(this.Mapping.TemplatePath));
             }
@@ -334,8 +332,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         public void Init(ModelJTableMapping mapping)
         {
             this.Mapping = mapping;
-            bool flag = this.Mapping.TemplatePath.EndsWith(".xls") || this.Mapping.TemplatePath.EndsWith(".xlsx");
-            if (flag)
+            if (this.Mapping.TemplatePath.EndsWith(".xls") || this.Mapping.TemplatePath.EndsWith(".xlsx"))
             {
                 this.OpenExcel(JTableContext.Instance.JTableSSXMLPath(this.Mapping.TemplatePath));
             }
@@ -351,10 +348,9 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         {
             // Marking happens only when the three category values match this table's settings. The
             // method returns true in every case.
-            bool flag = this.Setting.zxxcfxxlb != ZXXCFXXLB || this.Setting.gjcf != GJCF || this.Setting.Reserved != Reserved;
-            if (!flag)
+            if (this.Setting.zxxcfxxlb == ZXXCFXXLB && this.Setting.gjcf == GJCF && this.Setting.Reserved == Reserved)
             {
-                int num = 0;
+                int markedCount = 0;
                 foreach (string item in fieldCells)
                 {
                     // Entries may be "table.column" or just "column". Only the column part is
@@ -363,38 +359,36 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                     {
                         '.'
                     }, StringSplitOptions.RemoveEmptyEntries);
-                    string item2 = string.Empty;
+                    string columnName = string.Empty;
                     if (array.Length == 0)
                     {
                         continue;
                     }
                     if (array.Length == 1)
                     {
-                        item2 = array[0];
+                        columnName = array[0];
                     }
                     else
                     {
-                        item2 = array[1];
+                        columnName = array[1];
                     }
-                    bool flag2 = this.DataColumnNameToCellDic.ContainsKey(item2);
-                    if (flag2)
+                    if (this.DataColumnNameToCellDic.ContainsKey(columnName))
                     {
-                        ModelMappingCell<Cell> modelMappingCell = this.DataColumnNameToCellDic[item2];
-                        bool flag3 = modelMappingCell != null && modelMappingCell.TResult != null;
-                        if (flag3)
+                        ModelMappingCell<Cell> modelMappingCell = this.DataColumnNameToCellDic[columnName];
+                        if (modelMappingCell != null && modelMappingCell.TResult != null)
                         {
                             // The current background is stored so that ClearMark can restore it.
                             // The first cell marked becomes active and is scrolled into view.
                             this.MarkedCell.Add(new GenericKV<Cell, Brush>(modelMappingCell.TResult, modelMappingCell.TResult.ActualBackground));
                             modelMappingCell.TResult.Background = new SolidColorBrush(Colors.Red);
-                            if (num == 0)
+                            if (markedCount == 0)
                             {
                                 base.ActiveSheet.SetActiveCell(modelMappingCell.TResult.Row.Index, modelMappingCell.TResult.Column.Index);
                                 base.ShowRow(0, modelMappingCell.TResult.Row.Index, VerticalPosition.Top);
                                 base.ShowColumn(0, modelMappingCell.TResult.Column.Index, HorizontalPosition.Right);
                                 base.Invalidate();
                             }
-                            num++;
+                            markedCount++;
                         }
                     }
                 }
@@ -444,8 +438,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                                 this.DataColumnNameToCellDic.Add(modelJTableMappingItem.DataColumnName, new ModelMappingCell<Cell>(modelJTableMappingItem, null));
                                 continue;
                             }
-                            Cell cell2 = base.ActiveSheet.Cells[modelJTableMappingItem.ExcelPosition[0], modelJTableMappingItem.ExcelPosition[1]];
-                            if (cell2 == null)
+                            Cell cell = base.ActiveSheet.Cells[modelJTableMappingItem.ExcelPosition[0], modelJTableMappingItem.ExcelPosition[1]];
+                            if (cell == null)
                             {
                                 continue;
                             }
@@ -457,19 +451,18 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                             {
                                 this.CellTBR_FZR_LSFS_TBRQClickListened.Add(new int[]
                                 {
-                                        cell2.Row.Index,
-                                        cell2.Column.Index
+                                        cell.Row.Index,
+                                        cell.Column.Index
                                 });
                             }
                             else
                             {
-                                bool isDataCell = modelJTableMappingItem.IsDataCell;
-                                if (isDataCell)
+                                if (modelJTableMappingItem.IsDataCell)
                                 {
                                     this.DataCellListened.Add(new int[]
                                     {
-                                            cell2.Row.Index,
-                                            cell2.Column.Index
+                                            cell.Row.Index,
+                                            cell.Column.Index
                                     }, modelJTableMappingItem.DataColumnName);
                                 }
                             }
@@ -477,17 +470,17 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                             {
                                 if (FenColumnConfigHelper.IsFenColumn(modelJTableMappingItem.DataColumnName, this.Mapping.Sign))
                                 {
-                                    cell2.Formatter = new GeneralFormatter("#,##0.00");
+                                    cell.Formatter = new GeneralFormatter("#,##0.00");
                                 }
                                 else
                                 {
-                                    cell2.Formatter = new GeneralFormatter("#,##0");
+                                    cell.Formatter = new GeneralFormatter("#,##0");
                                 }
                             }
                             // Dictionary.Add throws if two mapping items share a DataColumnName,
                             // so each column name may appear only once in a template mapping.
-                            this.DataColumnNameToCellDic.Add(modelJTableMappingItem.DataColumnName, new ModelMappingCell<Cell>(modelJTableMappingItem, cell2));
-                            this.SetSpeadSheetCellValue(modelJTableMappingItem, cell2);
+                            this.DataColumnNameToCellDic.Add(modelJTableMappingItem.DataColumnName, new ModelMappingCell<Cell>(modelJTableMappingItem, cell));
+                            this.SetSpeadSheetCellValue(modelJTableMappingItem, cell);
                             break;
                         }
                     //填写列
@@ -495,29 +488,29 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                         {
                             if (modelJTableMappingItem.ExcelPosition != null)
                             {
-                                Cell cell3 = base.ActiveSheet.Cells[modelJTableMappingItem.ExcelPosition[0], modelJTableMappingItem.ExcelPosition[1]];
-                                if (cell3 != null)
+                                Cell cell = base.ActiveSheet.Cells[modelJTableMappingItem.ExcelPosition[0], modelJTableMappingItem.ExcelPosition[1]];
+                                if (cell != null)
                                 {
                                     if (FenColumnConfigHelper.IsFenColumn(modelJTableMappingItem.DataColumnName, this.Mapping.Sign))
                                     {
-                                        cell3.Formatter = new GeneralFormatter("#,##0.00");
+                                        cell.Formatter = new GeneralFormatter("#,##0.00");
                                     }
                                     else
                                     {
-                                        cell3.Formatter = new GeneralFormatter("#,##0");
+                                        cell.Formatter = new GeneralFormatter("#,##0");
                                     }
-                                    this.DataColumnNameToCellDic.Add(modelJTableMappingItem.DataColumnName, new ModelMappingCell<Cell>(modelJTableMappingItem, cell3));
+                                    this.DataColumnNameToCellDic.Add(modelJTableMappingItem.DataColumnName, new ModelMappingCell<Cell>(modelJTableMappingItem, cell));
                                     this.DataCellListened.Add(new int[]
                                     {
-                                                cell3.Row.Index,
-                                                cell3.Column.Index
+                                                cell.Row.Index,
+                                                cell.Column.Index
                                     }, modelJTableMappingItem.DataColumnName);
                                     // The sheet is protected, so only cells unlocked here can be
                                     // edited. Formula cells, every cell of a read-only table and
                                     // every cell of a table with no Setting stay locked.
-                                    if (this.Setting != null && !this.Setting.ReadOnly && string.IsNullOrEmpty(cell3.Formula))
+                                    if (this.Setting != null && !this.Setting.ReadOnly && string.IsNullOrEmpty(cell.Formula))
                                     {
-                                        cell3.Locked = false;
+                                        cell.Locked = false;
                                     }
                                 }
                             }
@@ -620,14 +613,13 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                             {
                                 if (dataRow.Table.Columns.Contains(this.Mapping.JGSCell) && dataRow[this.Mapping.JGSCell] != null && dataRow[this.Mapping.JGSCell] != DBNull.Value)
                                 {
-                                    int num = 0;
+                                    int storedJGS = 0;
                                     string text = dataRow[this.Mapping.JGSCell].ToString();
-                                    if (int.TryParse(text, out num))
+                                    if (int.TryParse(text, out storedJGS))
                                     {
-                                        bool flag = num > ((JTableSetting)this.Setting).JGS;
-                                        if (flag)
+                                        if (storedJGS > ((JTableSetting)this.Setting).JGS)
                                         {
-                                            ((JTableSetting)this.Setting).JGS = num;
+                                            ((JTableSetting)this.Setting).JGS = storedJGS;
                                         }
                                     }
                                 }
@@ -691,22 +683,22 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 {
                     modelJTableMappingItem = this.Mapping.Items.Find((ModelJTableMappingItem itor) => itor.OrgPosition != null && itor.OrgPosition[0] == 1 && itor.OrgPosition[1] == 1);
                 }
-                int num = 0;
-                double num2 = 0.0;
+                int maxIndex = 0;
+                double maxValue = 0.0;
                 for (int i = 0; i < datas.Length; i++)
                 {
                     // Fails if the mapping has no item at that original position, because the item
                     // is then null.
-                    double num3 = datas[i].Achieve<double>(0, modelJTableMappingItem.DataColumnName);
-                    if (num3 > num2)
+                    double candidateValue = datas[i].Achieve<double>(0, modelJTableMappingItem.DataColumnName);
+                    if (candidateValue > maxValue)
                     {
-                        num2 = num3;
-                        num = i;
+                        maxValue = candidateValue;
+                        maxIndex = i;
                     }
                 }
                 // The chosen table is used directly, not copied, so edits written back by
                 // AchieveData change the caller's table.
-                tempData = datas[num];
+                tempData = datas[maxIndex];
             }
             else
             {
@@ -719,9 +711,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         public bool ShowNextMarkCell()
         {
             ((SheetView)base.View).StopCellEditing(false);
-            bool flag = this.MarkedCell.Count == 0;
             bool result;
-            if (flag)
+            if (this.MarkedCell.Count == 0)
             {
                 result = false;
             }
@@ -730,22 +721,19 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 // The search starts just right of the active cell and moves row by row. It does
                 // not wrap, so it returns false once no marked mapped cell lies after the active
                 // one.
-                int num = base.ActiveSheet.ActiveRowIndex;
-                int num2 = base.ActiveSheet.ActiveColumnIndex;
-                int r = num;
-                int c = num2 + 1;
-                bool flag2 = false;
-                while (r < base.ActiveSheet.RowCount && !flag2)
+                int r = base.ActiveSheet.ActiveRowIndex;
+                int c = base.ActiveSheet.ActiveColumnIndex + 1;
+                bool found = false;
+                while (r < base.ActiveSheet.RowCount && !found)
                 {
-                    while (c < base.ActiveSheet.ColumnCount && !flag2)
+                    while (c < base.ActiveSheet.ColumnCount && !found)
                     {
                         // A cell counts only if it is both mapped and marked.
-                        bool flag3 = this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c) && this.MarkedCell.Exists((GenericKV<Cell, Brush> e) => e.Key1.Row.Index == r && e.Key1.Column.Index == c);
-                        if (flag3)
+                        if (this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c) && this.MarkedCell.Exists((GenericKV<Cell, Brush> e) => e.Key1.Row.Index == r && e.Key1.Column.Index == c))
                         {
                             base.ActiveSheet.SetActiveCell(r, c);
                             base.ShowActiveCell(VerticalPosition.Center, HorizontalPosition.Center);
-                            flag2 = true;
+                            found = true;
                         }
                         else
                         {
@@ -755,7 +743,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                     c = 0;
                     r++;
                 }
-                result = flag2;
+                result = found;
             }
             return result;
         }
@@ -770,30 +758,19 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             // them as not applicable. The cell is locked either way.
             if (cell.Background == null)
             {
-                cell.Background = new SolidColorBrush(Color.FromArgb(255, 192, 192, 192));
+                cell.Background = new SolidColorBrush(Colors.Silver);
             }
             cell.Locked = true;
         }
 
         private void SetSpecialCellValue()
         {
-            List<int> list = new List<int>
+            List<int> kindergartenFeeLSGXDMs = new List<int>
             {
                 11,
                 12,
                 21,
                 22
-            };
-            List<int> list2 = new List<int>
-            {
-                413,
-                414,
-                61,
-                711,
-                712,
-                713,
-                714,
-                72
             };
 
             // Unit codes decide which cells are locked. These conditions assume Setting is a
@@ -937,8 +914,8 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             if (this.Setting.Sign == "j2_2")
             {
                 // These two cells stay open only for unit category 8 with an affiliation code in
-                // the first list.
-                if (((JTableSetting)this.Setting).XXLBDM != 8 || !list.Contains((int)((JTableSetting)this.Setting).LSGXDM))
+                // kindergartenFeeLSGXDMs.
+                if (((JTableSetting)this.Setting).XXLBDM != 8 || !kindergartenFeeLSGXDMs.Contains(((JTableSetting)this.Setting).LSGXDM))
                 {
                     this.SetCellDisabled("j_bnsr_gbyeybyf");
                     this.SetCellDisabled("j_bnsr_gbyeyzsf");
@@ -1247,24 +1224,20 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             // no data column.
             this.IsDirty = true;
             ModelJTableMappingItem modelJTableMappingItem = this.Mapping.Items.Find((ModelJTableMappingItem itateror) => itateror.ExcelPosition != null && itateror.ExcelPosition[0] == row && itateror.ExcelPosition[1] == column);
-            bool flag = modelJTableMappingItem != null && modelJTableMappingItem.IsDataCell && modelJTableMappingItem.DataOption != ReadWriteOptions.COLUMN_READONLY;
-            if (flag){
+            if (modelJTableMappingItem != null && modelJTableMappingItem.IsDataCell && modelJTableMappingItem.DataOption != ReadWriteOptions.COLUMN_READONLY){
                 Cell cell = this.ActiveSheet.Cells[row, column];
                 // Cells driven by a formula are not normalised. Only values typed or pasted by the
                 // user are checked and rounded.
-                bool flag2 = string.IsNullOrEmpty(cell.Formula);
-                if (flag2)
+                if (string.IsNullOrEmpty(cell.Formula))
                 {
-                    bool flag3 = cell.Value != null;
-                    if (flag3)
+                    if (cell.Value != null)
                     {
                         string input = cell.Value.ToString().Trim();
-                        bool flag5 = !ValueFloatRegex.IsMatch(input);
                         // Only plain digits with an optional fractional part pass, so a minus
                         // sign, a plus sign, a thousands separator or an exponent fails. The cell
                         // is then reset to 0. Events are suspended around every write back to the
                         // cell so that this handler is not re-entered by its own correction.
-                        if (flag5)
+                        if (!ValueFloatRegex.IsMatch(input))
                         {
                             base.SuspendEvent();
                             cell.Value = 0;
@@ -1272,20 +1245,17 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                         }
                         else
                         {
-                            bool flag6 = FenColumnConfigHelper.IsFenColumn(modelJTableMappingItem.DataColumnName, this.Mapping.Sign);
-                            if (flag6)
+                            if (FenColumnConfigHelper.IsFenColumn(modelJTableMappingItem.DataColumnName, this.Mapping.Sign))
                             {
-                                bool flag7 = ValueFloat2Regex.IsMatch(input);
-                                if (!flag7)
+                                if (!ValueFloat2Regex.IsMatch(input))
                                 {
-                                    double num = 0.0;
-                                    bool flag8 = double.TryParse(input, out num);
-                                    if (flag8)
+                                    double number = 0.0;
+                                    if (double.TryParse(input, out number))
                                     {
                                         // Fen columns keep two decimals, rounding halves away from
                                         // zero. For example, 3.456 becomes 3.46, while 3.4 already
                                         // matches the two-decimal pattern and is left untouched.
-                                        double value = Math.Round(num, 2, MidpointRounding.AwayFromZero);
+                                        double value = Math.Round(number, 2, MidpointRounding.AwayFromZero);
                                         base.SuspendEvent();
                                         cell.Value = value;
                                         base.ResumeEvent();
@@ -1294,15 +1264,14 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                             }
                             else
                             {
-                                double num2 = 0.0;
-                                bool flag9 = double.TryParse(input, out num2);
-                                if (flag9)
+                                double number = 0.0;
+                                if (double.TryParse(input, out number))
                                 {
                                     // All other data columns hold whole numbers. For example, 2.5
                                     // becomes 3 and 7.49 becomes 7.
-                                    double value2 = Math.Round(num2, MidpointRounding.AwayFromZero);
+                                    double value = Math.Round(number, MidpointRounding.AwayFromZero);
                                     base.SuspendEvent();
-                                    cell.Value = value2;
+                                    cell.Value = value;
                                     base.ResumeEvent();
                                 }
                             }
@@ -1320,8 +1289,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 // Listeners are told about the change only on editable tables whose table name has
                 // an entry in the monitor dictionary. The monitor object is passed along only when
                 // this column has its own entry.
-                bool flag10 = !this.Setting.ReadOnly && JTableContext.Instance.JTableCellMonitorDic.ContainsKey(this.Setting.DataTableName);
-                if (flag10)
+                if (!this.Setting.ReadOnly && JTableContext.Instance.JTableCellMonitorDic.ContainsKey(this.Setting.DataTableName))
                 {
                     if (this.JTableCellValueChangedHandler != null)
                     {
@@ -1374,15 +1342,13 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             if (this.DataColumnNameToCellDic.ContainsKey(dataColumnName))
             {
                 ModelMappingCell<Cell> modelMappingCell = this.DataColumnNameToCellDic[dataColumnName];
-                bool flag = modelMappingCell != null && modelMappingCell.TResult != null;
-                if (flag)
+                if (modelMappingCell != null && modelMappingCell.TResult != null)
                 {
                     obj = modelMappingCell.TResult.Value;
                 }
                 else
                 {
-                    bool flag2 = this.tempData != null;
-                    if (flag2)
+                    if (this.tempData != null)
                     {
                         obj = this.tempData.Achieve<object>(0, modelMappingCell.Item.DataColumnName);
                     }
@@ -1394,12 +1360,10 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         private object GetValue(string dataColumnName)
         {
             object result = null;
-            bool flag = this.DataColumnNameToCellDic.ContainsKey(dataColumnName);
-            if (flag)
+            if (this.DataColumnNameToCellDic.ContainsKey(dataColumnName))
             {
                 ModelMappingCell<Cell> modelMappingCell = this.DataColumnNameToCellDic[dataColumnName];
-                bool flag2 = modelMappingCell != null && modelMappingCell.TResult != null;
-                if (flag2)
+                if (modelMappingCell != null && modelMappingCell.TResult != null)
                 {
                     result = modelMappingCell.TResult.Value;
                 }
@@ -1407,8 +1371,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 {
                     // A column with no cell is read from row 0 of tempData. The result is null
                     // before ShowData has run.
-                    bool flag3 = this.tempData != null;
-                    if (flag3)
+                    if (this.tempData != null)
                     {
                         result = this.tempData.Achieve<object>(0, modelMappingCell.Item.DataColumnName);
                     }
@@ -1447,11 +1410,9 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             // Pasting goes ahead only when every cell in the remembered copy extent, measured from
             // the paste target, is unlocked. The copy is then done as values only, and the source
             // position is reset so it is used once.
-            bool flag = this.IsCopy(base.ActiveSheet.Selections[0].Row, base.ActiveSheet.Selections[0].Column);
-            if (flag)
+            if (this.IsCopy(base.ActiveSheet.Selections[0].Row, base.ActiveSheet.Selections[0].Column))
             {
-                bool flag2 = this.rowIndex != -1 && this.columnIndex != -1;
-                if (flag2)
+                if (this.rowIndex != -1 && this.columnIndex != -1)
                 {
                     base.ActiveSheet.CopyTo(this.rowIndex, this.columnIndex, base.ActiveSheet.Selections[0].Row, base.ActiveSheet.Selections[0].Column, this.rowCount, this.columnCount, CopyToOption.Value);
                     this.rowIndex = -1;
@@ -1462,23 +1423,19 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
 
         private bool IsCopy(int startRow, int startColumn)
         {
-            bool result;
             // The extent comes from the last clipboard change, not from the current selection.
             for (int i = startRow; i < startRow + this.rowCount; i++)
             {
                 for (int j = startColumn; j < startColumn + this.columnCount; j++)
                 {
-                    bool locked = base.ActiveSheet.Cells[i, j].Locked;
-                    if (locked)
+                    if (base.ActiveSheet.Cells[i, j].Locked)
                     {
-                        result = false;
-                        return result;
+                        return false;
                     }
                 }
             }
             // An empty extent, with zero rows or columns, counts as pasteable.
-            result = true;
-            return result;
+            return true;
         }
 
         private void JTable_EnterCell(object sender, EnterCellEventArgs e)
@@ -1545,8 +1502,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         {
             CellRange range = e.ToRange;
             ModelJTableMappingItem modelJTableMappingItem = this.Mapping.Items.Find((ModelJTableMappingItem itor) => itor.ExcelPosition != null && itor.ExcelPosition[0] == range.Row && itor.ExcelPosition[1] == range.Column);
-            bool flag = modelJTableMappingItem == null;
-            if (flag)
+            if (modelJTableMappingItem == null)
             {
                 // A paste whose top-left target is not a mapped cell is rejected.
                 e.IsInvalid = true;
@@ -1558,14 +1514,12 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         {
             string text = string.Empty;
             object value = base.ActiveSheet.Cells[e.Row, e.Column].Value;
-            bool flag = value != null && value != DBNull.Value;
-            if (flag)
+            if (value != null && value != DBNull.Value)
             {
                 text = value.ToString().Trim();
             }
             ModelJTableMappingItem modelJTableMappingItem = this.Mapping.Items.Find((ModelJTableMappingItem itateror) => itateror.ExcelPosition != null && itateror.ExcelPosition[0] == e.Row && itateror.ExcelPosition[1] == e.Column);
-            bool flag2 = modelJTableMappingItem != null;
-            if (flag2)
+            if (modelJTableMappingItem != null)
             {
                 // Assumes mapped items reached here have an OrgPosition with two entries.
                 this.log.Error(string.Format("自动校验：数据科目\"{0} [{1},{2}]\"输入或粘贴的数值[{3}]不正确", new object[]
@@ -1636,14 +1590,14 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 {
                     ((SheetView)base.View).KeyMap.Add(key, new SpreadAction(this.SpreadSheet_TabKeyDown));
                 }
-                KeyStroke key2 = new KeyStroke(System.Windows.Input.Key.Return, ModifierKeys.None);
-                if (((SheetView)base.View).KeyMap.ContainsKey(key2))
+                KeyStroke enterKey = new KeyStroke(System.Windows.Input.Key.Return, ModifierKeys.None);
+                if (((SheetView)base.View).KeyMap.ContainsKey(enterKey))
                 {
-                    ((SheetView)base.View).KeyMap[key2] = new SpreadAction(this.SpreadSheet_EnterKeyDown);
+                    ((SheetView)base.View).KeyMap[enterKey] = new SpreadAction(this.SpreadSheet_EnterKeyDown);
                 }
                 else
                 {
-                    ((SheetView)base.View).KeyMap.Add(key2, new SpreadAction(this.SpreadSheet_EnterKeyDown));
+                    ((SheetView)base.View).KeyMap.Add(enterKey, new SpreadAction(this.SpreadSheet_EnterKeyDown));
                 }
                 base.View.MouseLeave += new System.Windows.Input.MouseEventHandler(this.View_MouseLeave);
                 base.View.MouseEnter += new System.Windows.Input.MouseEventHandler(this.View_MouseEnter);
@@ -1654,7 +1608,6 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
 
         private bool SetSpeadSheetCellValue(ModelJTableMappingItem item, Cell cell)
         {
-            bool result = true;
             string dataColumnName = item.DataColumnName;
             // A table with no Setting has no unit, so the header cells keep the template's text.
             if (dataColumnName != null && this.Setting != null)
@@ -1662,36 +1615,35 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 if (dataColumnName == "dwmc")
                 {
                     cell.Value = ((JTableSetting)this.Setting).DWMC;
-                    return result;
+                    return true;
                 }
                 if (dataColumnName == "dqdm")
                 {
                     cell.Value = ((!string.IsNullOrEmpty(this.Setting.SourceDQDM)) ? this.Setting.SourceDQDM : ((JTableSetting)this.Setting).DQDM);
-                    return result;
+                    return true;
                 }
                 if (dataColumnName == "dqmc")
                 {
                     cell.Value = ((string.IsNullOrEmpty(this.Setting.SourceDQMC)) ? ((JTableSetting)this.Setting).DQMC : this.Setting.SourceDQMC);
-                    return result;
+                    return true;
                 }
                 if (dataColumnName == "lsgx")
                 {
                     cell.Value = this.Setting.LSGX;
-                    return result;
+                    return true;
                 }
                 if (dataColumnName == "xxlb")
                 {
                     cell.Value = this.Setting.XXLB;
-                    return result;
+                    return true;
                 }
                 if (dataColumnName == "bzsm")
                 {
                     cell.Value = this.Setting.BZSM;
-                    return result;
+                    return true;
                 }
             }
-            result = false;
-            return result;
+            return false;
         }
 
         /// <summary>
@@ -1710,13 +1662,12 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                     string text = value.ToString();
                     if (!string.IsNullOrEmpty(text))
                     {
-                        double num = 0.0;
-                        if (double.TryParse(value.ToString(), out num))
+                        double number = 0.0;
+                        if (double.TryParse(value.ToString(), out number))
                         {
-                            bool flag2 = num > 0.0 || (num < 0.0 && (this.Mapping.Sign == "j1_7" || this.Mapping.Sign == "j2_6") && (dataColumnName == "j_nc_jzchj" || dataColumnName == "j_hj_jzchj"));
-                            if (flag2)
+                            if (number > 0.0 || (number < 0.0 && (this.Mapping.Sign == "j1_7" || this.Mapping.Sign == "j2_6") && (dataColumnName == "j_nc_jzchj" || dataColumnName == "j_hj_jzchj")))
                             {
-                                value = (num / (double)modelMappingCell.Item.Rate).ToString();
+                                value = (number / modelMappingCell.Item.Rate).ToString();
                             }
                         }
                         else
@@ -1732,17 +1683,15 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 {
                     // Unit, area, category and note cells always display their values from the
                     // settings. The incoming value is used only when this returns false.
-                    bool flag3 = this.SetSpeadSheetCellValue(modelMappingCell.Item, modelMappingCell.TResult);
-                    if (!flag3)
+                    if (!this.SetSpeadSheetCellValue(modelMappingCell.Item, modelMappingCell.TResult))
                     {
                         // Fen columns are forced to double unless the data is a copy. Text that
                         // does not parse becomes 0.
-                        bool flag4 = !this.Setting.IsDataCopy && FenColumnConfigHelper.IsFenColumn(dataColumnName, this.Mapping.Sign);
-                        if (flag4)
+                        if (!this.Setting.IsDataCopy && FenColumnConfigHelper.IsFenColumn(dataColumnName, this.Mapping.Sign))
                         {
-                            double num2 = 0.0;
-                            double.TryParse(value.ToString(), out num2);
-                            modelMappingCell.TResult.Value = num2;
+                            double number = 0.0;
+                            double.TryParse(value.ToString(), out number);
+                            modelMappingCell.TResult.Value = number;
                         }
                         else
                         {
@@ -1760,30 +1709,28 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         private void SpreadSheet_EnterKeyDown(object sender, ActionEventArgs e)
         {
             ((SheetView)base.View).StopCellEditing(false);
-            int num = base.ActiveSheet.ActiveRowIndex;
-            int num2 = base.ActiveSheet.ActiveColumnIndex;
-            int r = num;
-            int c = num2;
-            bool flag = false;
+            int activeRow = base.ActiveSheet.ActiveRowIndex;
+            int activeColumn = base.ActiveSheet.ActiveColumnIndex;
+            int r = activeRow;
+            int c = activeColumn;
+            bool found = false;
             // Enter moves down the current column to the next mapped cell, then on to the top of
             // the following column. At the last column it wraps back to column 0. The active cell
             // itself is skipped.
-            while (c < base.ActiveSheet.ColumnCount && !flag)
+            while (c < base.ActiveSheet.ColumnCount && !found)
             {
-                while (r < base.ActiveSheet.RowCount && !flag)
+                while (r < base.ActiveSheet.RowCount && !found)
                 {
-                    bool flag2 = num == r && num2 == c;
-                    if (flag2)
+                    if (activeRow == r && activeColumn == c)
                     {
                         r++;
                     }
                     else
                     {
-                        bool flag3 = this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c);
-                        if (flag3)
+                        if (this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c))
                         {
                             base.ActiveSheet.SetActiveCell(r, c);
-                            flag = true;
+                            found = true;
                         }
                         else
                         {
@@ -1807,14 +1754,11 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
             // Crossing the frozen boundary toggles freezing. Before it, the hidden range is shown
             // and freezing is removed. Past it, the configured frozen count returns and the hidden
             // columns are hidden again. A negative index in the mapping disables this.
-            bool flag = this.Mapping.FrozenColumnCount >= 0;
-            if (flag)
+            if (this.Mapping.FrozenColumnCount >= 0)
             {
-                bool flag2 = e.NewIndex < this.Mapping.FrozenColumnCount;
-                if (flag2)
+                if (e.NewIndex < this.Mapping.FrozenColumnCount)
                 {
-                    bool flag3 = this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0;
-                    if (flag3)
+                    if (this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0)
                     {
                         base.ActiveSheet.Columns[this.Mapping.HiddenColumnBeginIndex, this.Mapping.HiddenColumnEndIndex].IsVisible = true;
                     }
@@ -1822,17 +1766,14 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 }
                 // When scrolling back onto the boundary itself, the hidden columns are shown again
                 // without changing the freeze.
-                bool flag4 = e.NewIndex == this.Mapping.FrozenColumnCount && e.OldIndex > e.NewIndex && this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0;
-                if (flag4)
+                if (e.NewIndex == this.Mapping.FrozenColumnCount && e.OldIndex > e.NewIndex && this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0)
                 {
                     base.ActiveSheet.Columns[this.Mapping.HiddenColumnBeginIndex, this.Mapping.HiddenColumnEndIndex].IsVisible = true;
                 }
-                bool flag5 = e.NewIndex > this.Mapping.FrozenColumnCount;
-                if (flag5)
+                if (e.NewIndex > this.Mapping.FrozenColumnCount)
                 {
                     base.ActiveSheet.FrozenColumnCount = this.Mapping.FrozenColumnCount;
-                    bool flag6 = this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0;
-                    if (flag6)
+                    if (this.Mapping.HiddenColumnBeginIndex >= 0 && this.Mapping.HiddenColumnEndIndex >= 0)
                     {
                         base.ActiveSheet.Columns[this.Mapping.HiddenColumnBeginIndex, this.Mapping.HiddenColumnEndIndex].IsVisible = false;
                     }
@@ -1843,30 +1784,28 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         private void SpreadSheet_TabKeyDown(object sender, ActionEventArgs e)
         {
             ((SheetView)base.View).StopCellEditing(false);
-            int num = base.ActiveSheet.ActiveRowIndex;
-            int num2 = base.ActiveSheet.ActiveColumnIndex;
-            int r = num;
-            int c = num2;
-            bool flag = false;
+            int activeRow = base.ActiveSheet.ActiveRowIndex;
+            int activeColumn = base.ActiveSheet.ActiveColumnIndex;
+            int r = activeRow;
+            int c = activeColumn;
+            bool found = false;
             // Tab moves right along the current row to the next mapped cell, then on to the start
             // of the following row. At the last row it wraps back to row 0. The active cell itself
             // is skipped.
-            while (r < base.ActiveSheet.RowCount && !flag)
+            while (r < base.ActiveSheet.RowCount && !found)
             {
-                while (c < base.ActiveSheet.ColumnCount && !flag)
+                while (c < base.ActiveSheet.ColumnCount && !found)
                 {
-                    bool flag2 = num == r && num2 == c;
-                    if (flag2)
+                    if (activeRow == r && activeColumn == c)
                     {
                         c++;
                     }
                     else
                     {
-                        bool flag3 = this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c);
-                        if (flag3)
+                        if (this.Mapping.Items.Exists((ModelJTableMappingItem item) => item.ExcelPosition != null && item.ExcelPosition[0] == r && item.ExcelPosition[1] == c))
                         {
                             base.ActiveSheet.SetActiveCell(r, c);
-                            flag = true;
+                            found = true;
                         }
                         else
                         {
@@ -1876,8 +1815,7 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                 }
                 c = 0;
                 r++;
-                bool flag4 = r == base.ActiveSheet.RowCount;
-                if (flag4)
+                if (r == base.ActiveSheet.RowCount)
                 {
                     r = 0;
                 }
@@ -1890,19 +1828,15 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
         {
             // Works like the column handling, but also shows and hides the individual HiddenRows
             // list. Both FrozenRowCount and FrozenRowBeginIndex must be non-negative.
-            bool flag = this.Mapping.FrozenRowCount >= 0 && this.Mapping.FrozenRowBeginIndex >= 0;
-            if (flag)
+            if (this.Mapping.FrozenRowCount >= 0 && this.Mapping.FrozenRowBeginIndex >= 0)
             {
-                bool flag2 = e.NewIndex < this.Mapping.FrozenRowCount;
-                if (flag2)
+                if (e.NewIndex < this.Mapping.FrozenRowCount)
                 {
-                    bool flag3 = this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0;
-                    if (flag3)
+                    if (this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0)
                     {
                         base.ActiveSheet.Rows[this.Mapping.HiddenRowBeginIndex, this.Mapping.HiddenRowEndIndex].IsVisible = true;
                     }
-                    bool flag4 = this.Mapping.HiddenRows != null;
-                    if (flag4)
+                    if (this.Mapping.HiddenRows != null)
                     {
                         for (int i = 0; i < this.Mapping.HiddenRows.Count; i++)
                         {
@@ -1911,16 +1845,13 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                     }
                     base.ActiveSheet.FrozenRowCount = 0;
                 }
-                bool flag5 = e.NewIndex == this.Mapping.FrozenRowCount && e.OldIndex > e.NewIndex;
-                if (flag5)
+                if (e.NewIndex == this.Mapping.FrozenRowCount && e.OldIndex > e.NewIndex)
                 {
-                    bool flag6 = this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0;
-                    if (flag6)
+                    if (this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0)
                     {
                         base.ActiveSheet.Rows[this.Mapping.HiddenRowBeginIndex, this.Mapping.HiddenRowEndIndex].IsVisible = true;
                     }
-                    bool flag7 = this.Mapping.HiddenRows != null;
-                    if (flag7)
+                    if (this.Mapping.HiddenRows != null)
                     {
                         for (int j = 0; j < this.Mapping.HiddenRows.Count; j++)
                         {
@@ -1928,17 +1859,14 @@ namespace Beldevo.Year_2021_Rep.JTableLib.Common
                         }
                     }
                 }
-                bool flag8 = e.NewIndex > this.Mapping.FrozenRowCount;
-                if (flag8)
+                if (e.NewIndex > this.Mapping.FrozenRowCount)
                 {
                     base.ActiveSheet.FrozenRowCount = this.Mapping.FrozenRowCount;
-                    bool flag9 = this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0;
-                    if (flag9)
+                    if (this.Mapping.HiddenRowBeginIndex >= 0 && this.Mapping.HiddenRowEndIndex >= 0)
                     {
                         base.ActiveSheet.Rows[this.Mapping.HiddenRowBeginIndex, this.Mapping.HiddenRowEndIndex].IsVisible = false;
                     }
-                    bool flag10 = this.Mapping.HiddenRows != null;
-                    if (flag10)
+                    if (this.Mapping.HiddenRows != null)
                     {
                         for (int k = 0; k < this.Mapping.HiddenRows.Count; k++)
                         {
